@@ -158,6 +158,14 @@ internal partial class Module
 	[DllImport("msvcrt.dll"), MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SecurityCritical, SuppressUnmanagedCodeSecurity]
 	public static extern unsafe int ds(void* p0, uint p1, void* p2);
 
+	public static uint co;
+
+	public static unsafe HSZ__* cr, cp, ck;
+
+	public static int de => _getpid();
+
+	public static int cm => (int)(System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 >> 10);
+
 	public static uint dk() => 3u;
 
 	[SecuritySafeCritical]
