@@ -162,18 +162,18 @@ internal partial class Module
 
 	public static unsafe HSZ__* cr, cp, ck;
 
-	public static int de => _getpid();
+	public static int ProcessID => _getpid();
 
-	public static int cm => (int)(System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 >> 10);
+	public static int MemoryUsed => (int)(System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 >> 10);
 
 	public static uint dk() => 3u;
 
 	[SecuritySafeCritical]
 	public static unsafe void dm(ATL.CComVariant* s) => VariantClear((tagVARIANT*)s);
 
-	public static unsafe int Java_sxPk_sxUtilsPk_sxJni_getProcessID(JNIEnv_* env, _jclass* cls) => de;
+	public static unsafe int Java_sxPk_sxUtilsPk_sxJni_getProcessID(JNIEnv_* env, _jclass* cls) => ProcessID;
 
-	public static unsafe int Java_sxPk_sxUtilsPk_sxJni_getMemoryUsed(JNIEnv_* env, _jclass* cls) => cm;
+	public static unsafe int Java_sxPk_sxUtilsPk_sxJni_getMemoryUsed(JNIEnv_* env, _jclass* cls) => MemoryUsed;
 
 	[SecuritySafeCritical]
 	public static unsafe ushort* atow(sbyte* s)
