@@ -59,9 +59,9 @@ public unsafe class ModuleTests
 	{
 		fixed (char* name = "sxJni")
 		{
-			Module.cr = Module.DdeCreateStringHandleW(Module.co, (ushort*)name, 1200);
-			Module.cp = Module.DdeCreateStringHandleW(Module.co, (ushort*)name, 1200);
-			Module.ck = Module.DdeCreateStringHandleW(Module.co, (ushort*)name, 1200);
+			Module.cr = Module.DdeCreateStringHandleW(Module.ddeInstance, (ushort*)name, 1200);
+			Module.cp = Module.DdeCreateStringHandleW(Module.ddeInstance, (ushort*)name, 1200);
+			Module.ck = Module.DdeCreateStringHandleW(Module.ddeInstance, (ushort*)name, 1200);
 		}
 		Assert.True(Module.cr != null && Module.cp != null && Module.ck != null);
 		Module.dr();

@@ -158,7 +158,7 @@ internal partial class Module
 	[DllImport("msvcrt.dll"), MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SecurityCritical, SuppressUnmanagedCodeSecurity]
 	public static extern unsafe int ds(void* p0, uint p1, void* p2);
 
-	public static uint co;
+	public static uint ddeInstance;
 
 	public static unsafe HSZ__* cr, cp, ck;
 
@@ -195,17 +195,17 @@ internal partial class Module
 	{
 		if (cr != null)
 		{
-			DdeFreeStringHandle(co, cr);
+			DdeFreeStringHandle(ddeInstance, cr);
 		}
 		cr = null;
 		if (cp != null)
 		{
-			DdeFreeStringHandle(co, cp);
+			DdeFreeStringHandle(ddeInstance, cp);
 		}
 		cp = null;
 		if (ck != null)
 		{
-			DdeFreeStringHandle(co, ck);
+			DdeFreeStringHandle(ddeInstance, ck);
 		}
 		ck = null;
 	}
