@@ -46,16 +46,16 @@ public unsafe class ModuleTests
 	}
 
 	[Fact]
-	public void DmClearsTheVariant()
+	public void ClearVariantEmptiesTheVariant()
 	{
 		ATL.CComVariant v;
 		*(ushort*)&v = 3; // VT_I4
-		Module.dm(&v);
+		Module.ClearVariant(&v);
 		Assert.Equal(0, *(ushort*)&v); // VT_EMPTY
 	}
 
 	[Fact]
-	public void DrFreesTheStringHandles()
+	public void FreeDdeStringHandlesFreesAndNullsEachHandle()
 	{
 		fixed (char* name = "sxJni")
 		{
@@ -64,9 +64,9 @@ public unsafe class ModuleTests
 			Module.ck = Module.DdeCreateStringHandleW(Module.ddeInstance, (ushort*)name, 1200);
 		}
 		Assert.True(Module.cr != null && Module.cp != null && Module.ck != null);
-		Module.dr();
+		Module.FreeDdeStringHandles();
 		Assert.True(Module.cr == null && Module.cp == null && Module.ck == null);
-		Module.dr();
+		Module.FreeDdeStringHandles();
 		Assert.True(Module.cr == null && Module.cp == null && Module.ck == null);
 	}
 }

@@ -169,7 +169,7 @@ internal partial class Module
 	public static uint dk() => 3u;
 
 	[SecuritySafeCritical]
-	public static unsafe void dm(ATL.CComVariant* s) => VariantClear((tagVARIANT*)s);
+	public static unsafe void ClearVariant(ATL.CComVariant* variant) => VariantClear((tagVARIANT*)variant);
 
 	public static unsafe int Java_sxPk_sxUtilsPk_sxJni_getProcessID(JNIEnv_* env, _jclass* cls) => ProcessID;
 
@@ -191,7 +191,7 @@ internal partial class Module
 
 	public static unsafe HDDEDATA__* DdeCallback(uint uType, uint uFmt, HCONV__* hconv, HSZ__* hsz1, HSZ__* hsz2, HDDEDATA__* hdata, uint dwData1, uint dwData2) => null;
 
-	public static unsafe void dr()
+	public static unsafe void FreeDdeStringHandles()
 	{
 		if (cr != null)
 		{
