@@ -178,10 +178,9 @@ internal partial class Module
 	[SecuritySafeCritical]
 	public static unsafe ushort* atow(sbyte* s)
 	{
-		ushort* wide = null;
-		int count = (int)strlen(s) + 1;
-		wide = (ushort*)malloc((uint)(count << 1));
-		if (mbstowcs(wide, s, (uint)count) == uint.MaxValue)
+		uint count = strlen(s) + 1;
+		ushort* wide = (ushort*)malloc(count << 1);
+		if (mbstowcs(wide, s, count) == uint.MaxValue)
 		{
 			free(wide);
 			return null;
